@@ -1,0 +1,7 @@
+namespace RalriTro.Classes
+{
+    public class UpdateMedia
+    {
+        public int TweetID { get; set; }
+    }
+}
