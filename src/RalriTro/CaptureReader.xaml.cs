@@ -121,6 +121,7 @@ namespace RalriTro
                   Link = sqlDataReader["Link"].ToString(),
                   periodical = Convert.ToInt32(sqlDataReader["periodical"].ToString()),
                   MoreArticles = sqlDataReader["MoreArticles"].ToString(),
+                  MoreArticles2 = sqlDataReader["MoreArticles2"].ToString(),
                   Script = sqlDataReader["Script"].ToString(),
                   BlockItem = sqlDataReader["BlockItem"].ToString(),
                   Attribute = sqlDataReader["Attribute"].ToString(),
@@ -193,7 +194,7 @@ namespace RalriTro
                   try
                   {
                     if (!string.IsNullOrEmpty(website.AddToRemove))
-                      ((RemoteWebDriver) firefoxDriver).ExecuteScript("return document.getElementById('" + website.AddToRemove + "')[0].remove();", Array.Empty<object>());
+                      ((RemoteWebDriver) firefoxDriver).ExecuteScript("return document.getElementById('" + website.AddToRemove + "').remove();", Array.Empty<object>());
                   }
                   catch
                   {
@@ -348,11 +349,7 @@ namespace RalriTro
                                 // at this point.
                                 empty2 = empty2.Replace("م", "PM").Replace("ص", "AM");
                               }
-                              // The result is re-rendered with the current culture's default
-                              // format. It is then parsed again below with website.DateFormat, so
-                              // for these periodicals the second parse only succeeds if that
-                              // format matches the current culture's output.
-                              empty2 = System.DateTime.ParseExact(empty2.ToString(), website.DateFormat, (IFormatProvider) CultureInfo.InvariantCulture).ToString();
+                              // The cleaned text is parsed once below with website.DateFormat.
                             }
 
                             if (website.periodical == 2886)

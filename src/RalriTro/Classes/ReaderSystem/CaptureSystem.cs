@@ -11,6 +11,15 @@ namespace RalriTro.Classes.ReaderSystem
     public static class CaptureSystem
     {
         /// <summary>
+        /// Makes the code-page encodings, such as windows-1256, available to the declared-charset
+        /// re-read below.
+        /// </summary>
+        static CaptureSystem()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
+        /// <summary>
         /// Makes up to 10 attempts; any exception in an attempt counts as one failure, and the
         /// tenth failure throws instead of returning null.
         /// </summary>
