@@ -114,10 +114,11 @@ namespace RalriTro.Classes.ReaderSystem
                                 var hours = Date.Split(' ')[1].Split(':');
                                 if (Date.EndsWith("م"))
                                 {
-                                    // 12 م becomes hour 24, which DateTime rejects; the catch then
-                                    // moves on to the relative forms.
-                                    hours[0] = (Convert.ToInt32(hours[0]) + 12).ToString();
+                                    // م adds 12 except at 12, so 12 م stays 12 and 1 م becomes 13.
+                                    if (Convert.ToInt32(hours[0]) != 12) hours[0] = (Convert.ToInt32(hours[0]) + 12).ToString();
                                 }
+                                // 12 ص becomes hour 0.
+                                else if (Convert.ToInt32(hours[0]) == 12) hours[0] = "0";
                                 var date = Date.Split(' ')[0].Replace("-", "/");
                                 var dates = date.Split('/');
                                 PostDate = new DateTime(Convert.ToInt32(dates[2]), Convert.ToInt32(dates[1]), Convert.ToInt32(dates[0]), Convert.ToInt32(hours[0]), Convert.ToInt32(hours[1]), 0);
@@ -145,8 +146,9 @@ namespace RalriTro.Classes.ReaderSystem
                                 // 12 AM becomes hour 0.
                                 if (Convert.ToInt32(splitedDate[0]) == 12) splitedDate[0] = (Convert.ToInt32(splitedDate[0]) - 12) + "";
                             }
-                            // If neither AM nor PM is present, splitedDate is still null and this
-                            // line throws; the exception escapes GetDate.
+                            // A time without AM or PM is read as 24-hour.
+                            else
+                                splitedDate = currentDate.Split(':');
                             PostDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, Convert.ToInt32(splitedDate[0]), Convert.ToInt32(splitedDate[1]), 0);
                             return PostDate;
                         }
@@ -199,7 +201,7 @@ namespace RalriTro.Classes.ReaderSystem
                                 return PostDate;
                             }
 
-                            else if (currentDate.Contains("يوم") || currentDate.Contains("أيام"))
+                            else if ((currentDate.Contains("يوم") && !currentDate.Contains("يومين")) || currentDate.Contains("أيام"))
                             {
                                 currentDate = currentDate.Replace("منذ", "").Replace("قبل", "").Replace("يوم", "").Replace("أيام", "").Replace(" ", "");
                                 if (currentDate == "") currentDate = "1";
@@ -232,6 +234,8 @@ namespace RalriTro.Classes.ReaderSystem
                                     splitedDate = currentDate.Replace("AM ", "").Split(':');
                                     if (Convert.ToInt32(splitedDate[0]) == 12) splitedDate[0] = (Convert.ToInt32(splitedDate[0]) - 12) + "";
                                 }
+                                else
+                                    splitedDate = currentDate.Split(':');
                                 var yesterday = DateTime.Now.AddDays(-1);
                                 PostDate = new DateTime(yesterday.Year, yesterday.Month, yesterday.Day, Convert.ToInt32(splitedDate[0]), Convert.ToInt32(splitedDate[1]), 0);
                                 return PostDate;
@@ -361,12 +365,11 @@ namespace RalriTro.Classes.ReaderSystem
                                             {
                                                 // When the trailing four digits are not the current
                                                 // year, the value is tried with the ar-SA culture.
-                                                // The "mm" in the format is minutes, not month.
                                                 if (Convert.ToInt32(m.Value.Substring(m.Value.Length - 4, 4)) != DateTime.Now.Year)
                                                 {
                                                     var culture = new System.Globalization.CultureInfo("ar-SA");
                                                     string reversedDate = m.Value;
-                                                    dtt = DateTime.ParseExact(reversedDate, "dd/mm/yyyy", culture.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
+                                                    dtt = DateTime.ParseExact(reversedDate, "dd/MM/yyyy", culture.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
                                                 }
                                             }
                                             catch { }
