@@ -112,10 +112,13 @@ namespace LinqToTwitter
                     value = member.PropertyType.IsEnum ? Enum.ToObject(member.PropertyType, value) : Convert.ChangeType(value, member.PropertyType);
                 Set(member, value, request, given);
             }
-            else if (MemberOf(e) != null && e.Type == typeof(bool))
-                Set(MemberOf(e), true, request, given);
-            else if (e.NodeType == ExpressionType.Not && MemberOf(((UnaryExpression)e).Operand) != null)
-                Set(MemberOf(((UnaryExpression)e).Operand), false, request, given);
+            else
+            {
+                bool negated = e.NodeType == ExpressionType.Not;
+                PropertyInfo flag = MemberOf(negated ? ((UnaryExpression)e).Operand : e);
+                if (flag != null && flag.PropertyType == typeof(bool))
+                    Set(flag, !negated, request, given);
+            }
         }
 
         private static void Set(PropertyInfo member, object value, Status request, List<PropertyInfo> given)
@@ -219,8 +222,7 @@ namespace LinqToTwitter
 
             public IEnumerator<Status> GetEnumerator()
             {
-                IQueryable<Status> answer = Answer(expression);
-                return answer.Provider.CreateQuery<Status>(new SourceReplacer(answer).Visit(expression)).GetEnumerator();
+                return Execute<IEnumerable<Status>>(expression).GetEnumerator();
             }
 
             IEnumerator IEnumerable.GetEnumerator()
