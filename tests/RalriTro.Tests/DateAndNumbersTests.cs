@@ -22,6 +22,8 @@ namespace RalriTro.Tests
         public void GetDate_ReadsGregorianText()
         {
             Assert.Equal(new DateTime(2015, 5, 3, 10, 20, 0), GetDate(1, "2015-05-03 10:20"));
+            // A "date | time" text whose day is above 12 is read day first.
+            Assert.Equal(new DateTime(2015, 12, 25, 22, 30, 0), GetDate(1, "25/12/2015 | 22:30"));
         }
 
         [Fact]
@@ -43,6 +45,8 @@ namespace RalriTro.Tests
         public void GetDate_ReadsRelativeForms()
         {
             AssertNear(DateTime.Now.AddMinutes(-5), GetDate(1, "منذ 5 دقائق"));
+            AssertNear(DateTime.Now.AddMinutes(-1), GetDate(1, "منذ دقيقة"));
+            AssertNear(DateTime.Now.AddSeconds(-1), GetDate(1, "قبل ثانية"));
             AssertNear(DateTime.Now.AddHours(-3), GetDate(1, "منذ 3 ساعات"));
             AssertNear(DateTime.Now.AddDays(-2), GetDate(1, "منذ يومين"));
             AssertNear(DateTime.Now.AddDays(-3), GetDate(1, "قبل 3 أيام"));

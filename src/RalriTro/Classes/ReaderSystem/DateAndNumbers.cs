@@ -160,6 +160,8 @@ namespace RalriTro.Classes.ReaderSystem
                             if (currentDate.Contains("ثانية") || currentDate.Contains("ثوانى"))
                             {
                                 currentDate = currentDate.Replace("منذ", "").Replace("قبل", "").Replace("ثانية", "").Replace("ثوانى", "").Replace(" ", "");
+                                // A bare "second ago" with no number means 1.
+                                if (currentDate == "") currentDate = "1";
                                 PostDate = DateTime.Now.AddSeconds(Convert.ToInt32(currentDate) * -1);
                                 return PostDate;
                             }
@@ -174,6 +176,7 @@ namespace RalriTro.Classes.ReaderSystem
                             else if (currentDate.Contains("دقيقة") || currentDate.Contains("دقائق"))
                             {
                                 currentDate = currentDate.Replace("منذ", "").Replace("قبل", "").Replace("دقيقة", "").Replace("دقائق", "").Replace(" ", "");
+                                if (currentDate == "") currentDate = "1";
                                 PostDate = DateTime.Now.AddMinutes(Convert.ToInt32(currentDate) * -1);
                                 return PostDate;
                             }
@@ -290,8 +293,9 @@ namespace RalriTro.Classes.ReaderSystem
 
                                     DateTime dtt = DateTime.Now;
                                     // Handles the form "date | time". The date comes from the
-                                    // first numeric triple, parsed as d-M-yyyy when culture
-                                    // parsing fails. A time without AM or PM is read as 24-hour.
+                                    // first numeric triple, parsed as d-M-yyyy or d/M/yyyy when
+                                    // culture parsing fails. A time without AM or PM is read as
+                                    // 24-hour.
                                     if (Date.Contains('|'))
                                     {
                                         var array = Date.Split('|');
@@ -305,7 +309,7 @@ namespace RalriTro.Classes.ReaderSystem
                                             }
                                             catch
                                             {
-                                                var temparary = m.Value.Split('-');
+                                                var temparary = m.Value.Split('-', '/');
                                                 dtt = Convert.ToDateTime(new DateTime(Convert.ToInt32(temparary[2]), Convert.ToInt32(temparary[1]), Convert.ToInt32(temparary[0])));
                                             }
 
