@@ -264,6 +264,7 @@ namespace RalriTro
                     }
                   }
                   bool loadMore = false;
+                  int newsCount = news.Count;
                   while (true)
                   {
                     try
@@ -328,7 +329,7 @@ namespace RalriTro
                               if (website.periodical == 2732)
                                 empty2 = empty2.Replace("الخميس", "Thursday").Replace("الجمعة", "Friday").Replace("السبت", "Saturday").Replace("الاحد", "Sunday").Replace("الأحد", "Sunday").Replace("الاثنين", "Monday").Replace("الثلاثاء", "Tuesday").Replace("الأربعاء", "wednesday").Replace("الاربعاء", "wednesday");
                               else if (website.periodical == 2847)
-                                empty2 = empty2.Split('|')[1].Replace(" - ", "/").Replace("م", "").Replace("ص", "").Replace("يناير", "1").Replace("  ", " ").Replace("فبراير", "2").Replace("مارس", "3").Replace("ابريل", "4");
+                                empty2 = empty2.Split('|')[1].Replace(" - ", "/").Replace("يناير", "1").Replace("فبراير", "2").Replace("مارس", "3").Replace("ابريل", "4").Replace("مايو", "5").Replace("يونيو", "6").Replace("يوليو", "7").Replace("أغسطس", "8").Replace("اغسطس", "8").Replace("سبتمبر", "9").Replace("أكتوبر", "10").Replace("اكتوبر", "10").Replace("نوفمبر", "11").Replace("ديسمبر", "12").Replace("م", "").Replace("ص", "").Replace("  ", " ");
                               else if (website.periodical == 2873)
                               {
                                 // Arabic month names are replaced with "/n/" so that a text like
@@ -453,10 +454,10 @@ namespace RalriTro
                       // loaded. If it is still within the window set by the DaysCount setting,
                       // this site loads another batch. DaysCount is added to today, so it must be
                       // zero or negative to reach back in time: with -2 on the 10th, anything
-                      // dated before the 8th counts as old. If the list is empty, or that entry
-                      // has no PublishDate yet, an exception is thrown and handled by the outer
-                      // catch.
-                      System.DateTime lastDate = System.DateTime.Parse(Enumerable.Last<string>(Enumerable.Select<Classes.ReaderSystem.News, string>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, string>) (x => x.PublishDate))));
+                      // dated before the 8th counts as old. Links whose PublishDate is not set,
+                      // because they failed to open or parse, are passed over. If no link has a
+                      // date, an exception is thrown and handled by the outer catch.
+                      System.DateTime lastDate = System.DateTime.Parse(Enumerable.Last<string>(Enumerable.Select<Classes.ReaderSystem.News, string>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, string>) (x => x.PublishDate)), (Func<string, bool>) (x => x != null)));
                       bool isOld = lastDate.Date < System.DateTime.Now.Date.AddDays((double) int.Parse(ConfigurationSettings.AppSettings["DaysCount"]));
 
                       if (!isOld)
@@ -471,9 +472,10 @@ namespace RalriTro
                         }
                         if (website.IsPaging)
                           flag1 = true;
-                        // Sites marked IsSinglePage are never loaded further. They go straight to
-                        // GetData even when their dates are recent.
-                        if (!website.IsSinglePage)
+                        // Sites marked IsSinglePage, and rounds that collected no new link, are
+                        // not loaded further. They go straight to GetData even when their dates
+                        // are recent.
+                        if (!website.IsSinglePage && news.Count > newsCount)
                         {
                           loadMore = true;
                           break;
@@ -579,9 +581,9 @@ namespace RalriTro
                 CaptureReader.DownloadRemoteImageFile(str1, str5, str7);
                 // The downloaded file is named with a new GUID and saved as JPEG, so the name is
                 // unique per article.
-                Image image1 = Image.FromFile(str7 + str2);
-                Image image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120);
-                image2.Save(str8 + str2);
+                using Image image1 = Image.FromFile(str7 + str2);
+                using (Image image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120))
+                  image2.Save(str8 + str2);
                 // Unless OnlyFilter is "false", the images are kept only in the dated folders.
                 // Otherwise they are also copied to the flat newsimages and smallimages folders.
                 if (ConfigurationSettings.AppSettings["OnlyFilter"] == "false")
@@ -593,8 +595,8 @@ namespace RalriTro
                   if (!Directory.Exists(str8))
                     Directory.CreateDirectory(str8);
                   image1.Save(str7 + str2);
-                  image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120);
-                  image2.Save(str8 + str2);
+                  using (Image image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120))
+                    image2.Save(str8 + str2);
                 }
                 current.PublishDate = current.PublishDate.Replace("\n", "");
                 insertedNewsList.Add(new Classes.ReaderSystem.InsertedNews()
@@ -685,7 +687,7 @@ namespace RalriTro
     private static void DownloadRemoteImageFile(string uri, string ImageName, string folder)
     {
       HttpWebRequest webRequest = (HttpWebRequest) WebRequest.Create(uri);
-      HttpWebResponse response = (HttpWebResponse) webRequest.GetResponse();
+      using HttpWebResponse response = (HttpWebResponse) webRequest.GetResponse();
       // Redirect statuses and an octet-stream content type are accepted along with image types.
       // All other responses are read a second time with WebClient. Either way the bytes must
       // decode as a bitmap, or an exception is thrown.
@@ -693,16 +695,16 @@ namespace RalriTro
       {
         using (Stream responseStream = response.GetResponseStream())
         {
-          Bitmap bitmap = new Bitmap(responseStream);
+          using Bitmap bitmap = new Bitmap(responseStream);
           if (bitmap != null)
             bitmap.Save(folder + ImageName + ".jpg", ImageFormat.Jpeg);
         }
       }
       else
       {
-        WebClient webClient = new WebClient();
-        Stream stream = webClient.OpenRead(uri);
-        Bitmap bitmap1 = new Bitmap(stream);
+        using WebClient webClient = new WebClient();
+        using Stream stream = webClient.OpenRead(uri);
+        using Bitmap bitmap1 = new Bitmap(stream);
         if (bitmap1 != null)
           bitmap1.Save(folder + ImageName + ".jpg", ImageFormat.Jpeg);
         stream.Flush();
@@ -753,8 +755,9 @@ namespace RalriTro
         Stream requestStream = webRequest.GetRequestStream();
         requestStream.Write(bytes, 0, bytes.Length);
         requestStream.Close();
-        Stream responseStream = ((WebResponse) webRequest.GetResponse()).GetResponseStream();
-        str1 = new StreamReader(responseStream).ReadToEnd();
+        using WebResponse response = webRequest.GetResponse();
+        using StreamReader reader = new StreamReader(response.GetResponseStream());
+        str1 = reader.ReadToEnd();
         return "OK = true";
       }
       catch (Exception ex)

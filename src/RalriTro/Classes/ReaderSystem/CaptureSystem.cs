@@ -107,9 +107,9 @@ namespace RalriTro.Classes.ReaderSystem
                                 request.Credentials = CredentialCache.DefaultCredentials;
                                 request.Proxy.Credentials = CredentialCache.DefaultCredentials;
 
-                                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                                Stream responseStream = response.GetResponseStream();
-                                StreamReader sr = new System.IO.StreamReader(responseStream, enc);
+                                using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                                using Stream responseStream = response.GetResponseStream();
+                                using StreamReader sr = new System.IO.StreamReader(responseStream, enc);
                                 var responseString = sr.ReadToEnd();
                                 html_doc = new HtmlAgilityPack.HtmlDocument();
                                 html_doc.LoadHtml(responseString);
