@@ -34,24 +34,24 @@ namespace RalriTro
         {
             try
             {
-                base.Dispatcher.Invoke(delegate
                 {
                     List<FilterdImages> theNews = new List<FilterdImages>();
                     SqlDataReader reader;
                     ArrayList parameters;
-                    string str = this.SourceFolder_txt.Text;
-                    string str2 = this.DistinationFolder_txt.Text;
+                    string str = base.Dispatcher.Invoke(() => this.SourceFolder_txt.Text);
+                    string str2 = base.Dispatcher.Invoke(() => this.DistinationFolder_txt.Text);
+                    string year = base.Dispatcher.Invoke(() => this.Year_txt.Text);
                     string str3 = "";
                     string path = "";
                     string str5 = "";
                     string str6 = "";
-                    DateTime? selectedDate = this.LastDate_txt.SelectedDate;
+                    DateTime? selectedDate = base.Dispatcher.Invoke(() => this.LastDate_txt.SelectedDate);
                     DateTime time = selectedDate.Value;
                     int num = 1;
                     int num2 = 0;
                     string requestUri = "GetNewsImageToFilter_Count";
                     ArrayList list2 = new ArrayList {
-                        new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(this.Year_txt.Text), SqlDbType = SqlDbType.Int },
+                        new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(year), SqlDbType = SqlDbType.Int },
                         new SqlParameter { ParameterName = "LastDate", SqlValue = time, SqlDbType = SqlDbType.Date }
                     };
                     using (reader = SystemDAL.DB.Run_ReaderProcedure(requestUri, list2, this.FirstServer))
@@ -66,7 +66,7 @@ namespace RalriTro
                         theNews = new List<FilterdImages>();
                         parameters = new ArrayList {
                             new SqlParameter { ParameterName = "PageNumber", SqlValue = num, SqlDbType = SqlDbType.Int },
-                            new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(this.Year_txt.Text), SqlDbType = SqlDbType.Int },
+                            new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(year), SqlDbType = SqlDbType.Int },
                             new SqlParameter { ParameterName = "LastDate", SqlValue = time, SqlDbType = SqlDbType.Date }
                         };
                         using (reader = SystemDAL.DB.Run_ReaderProcedure("GetNewsImageToFilter", parameters, this.FirstServer))
@@ -97,6 +97,10 @@ namespace RalriTro
                             {
                                 str6 = str + @"\newsimages\" + images.Image;
                                 str5 = path + @"\newsimages\" + images.Image;
+                                if (!File.Exists(str5) && File.Exists(str6))
+                                {
+                                    File.Copy(str6, str5);
+                                }
                                 if (File.Exists(str5))
                                 {
                                     images.Status = true;
@@ -115,10 +119,11 @@ namespace RalriTro
                         SystemDAL.DB.Run_ProcedureWithTable<FilterdImages>("InsertImageFilter", "ImageFilter", theNews, this.FirstServer);
                         num++;
                     }
-                });
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
     }
