@@ -132,6 +132,7 @@ namespace RalriTro
                                 if (ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
                                     DB.Run_NonqueryProcedure(MoveProcedure, new ArrayList(), SecondServer);
                                 list3 = new List<UpdateMedia>();
+                                List<int> failedTweets = new List<int>();
                                 tweetMediaList = new List<TweetsMedia>();
                                 using (reader = DB.ReaderCommand(selectCommand, CommandType.Text, FirstServer))
                                 {
@@ -150,10 +151,13 @@ namespace RalriTro
                                         }
                                         catch
                                         {
+                                            failedTweets.Add(media.TweetID);
                                         }
                                     }
                                     list3.Add(new UpdateMedia { TweetID = media.TweetID });
                                 }
+                                // A tweet whose photo failed to download stays uncopied, so it is tried again.
+                                list3.RemoveAll(x => failedTweets.Contains(x.TweetID));
                                 DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, list3, FirstServer);
                                 if (ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
                                     DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, list3, SecondServer);
@@ -177,12 +181,12 @@ namespace RalriTro
                 Directory.CreateDirectory(folder);
             HttpWebRequest request = (HttpWebRequest) WebRequest.Create(uri);
 
-            HttpWebResponse response = (HttpWebResponse) request.GetResponse();
+            using HttpWebResponse response = (HttpWebResponse) request.GetResponse();
             if (((response.StatusCode == HttpStatusCode.OK) || (response.StatusCode == HttpStatusCode.MovedPermanently) || (response.StatusCode == HttpStatusCode.Found)) && response.ContentType.StartsWith("image", StringComparison.OrdinalIgnoreCase))
             {
                 using (Stream stream = response.GetResponseStream())
                 {
-                    Bitmap photo = new Bitmap(stream);
+                    using Bitmap photo = new Bitmap(stream);
                     if (photo != null)
                     {
                         photo.Save(folder + ImageName, ImageFormat.Jpeg);
@@ -261,7 +265,7 @@ namespace RalriTro
                     source = (from tweet in twitterCtx.Status
                         where (((((tweet.Type == StatusType.User) && tweet.IncludeEntities) && tweet.IncludeUserEntities) && (tweet.TweetMode == TweetMode.Extended)) && ((!tweet.IncludeRetweets && (tweet.ScreenName == profiles.ProfileId)) && (tweet.Count == 1)))
                         select tweet).ToList<Status>();
-                    profiles.ProfilePicture = source[0].User.ProfileImageUrl;
+                    profiles.ProfilePicture = source.FirstOrDefault<Status>()?.User.ProfileImageUrl;
                     profiles.IsSuspended = false;
                 }
                 catch
@@ -276,7 +280,13 @@ namespace RalriTro
             {
                 if (!string.IsNullOrEmpty(profiles.ProfilePicture))
                 {
-                    DownloadRemoteImageFile(profiles.ProfilePicture, profiles.ProfileId + ".jpg", path);
+                    try
+                    {
+                        DownloadRemoteImageFile(profiles.ProfilePicture, profiles.ProfileId + ".jpg", path);
+                    }
+                    catch
+                    {
+                    }
                 }
             }
         }
