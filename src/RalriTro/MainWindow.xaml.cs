@@ -120,9 +120,9 @@ namespace RalriTro
                                 }
                                 tweetsList.Add(new Tweets { message = tweet.FullText, link = (tweet.Entities.UrlEntities.Count != 0) ? tweet.Entities.UrlEntities.FirstOrDefault<UrlEntity>().Url : "", created_time = tweet.CreatedAt, description = "", inreplystatusid = tweet.InReplyToStatusID.ToString(), picture = (tweet.ExtendedEntities.MediaEntities.Count != 0) ? tweet.ExtendedEntities.MediaEntities.FirstOrDefault<MediaEntity>().MediaUrl : "", postcode = tweet.StatusID.ToString(), profile_id = profiles.ID, id = TweetID++, IsRetweet = (tweet.Text == null) && tweet.FullText.StartsWith("RT") });
                             }
-                            DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, FirstServer);
+                            DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, FirstServer).Dispose();
                             if ( ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
-                                DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, SecondServer);
+                                DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, SecondServer).Dispose();
                             List<UpdateMedia> list3 = new List<UpdateMedia>();
                             tweetMediaList = new List<TweetsMedia>();
                             int num3 = DB.AggrigateCommand(PagesCountProcedure, CommandType.StoredProcedure, FirstServer);

@@ -11,8 +11,8 @@ namespace SystemDAL
 {
     /// <summary>
     /// Static helpers for SQL Server access. Most methods retry the whole operation when a
-    /// SqlException with Number -2 (client timeout) is raised; any other SqlException is swallowed
-    /// and the method returns its default.
+    /// SqlException with Number -2 (client timeout) is raised; any other SqlException is thrown to
+    /// the caller.
     /// </summary>
     static class DB
     {
@@ -32,8 +32,8 @@ namespace SystemDAL
                         while (dr.Read())
                         {
                             // Each row overwrites count, so the result is the first column of the
-                            // last row read, or 0 when no rows come back.
-                            count = Convert.ToInt32(dr[0].ToString());
+                            // last row read, or 0 when no rows come back or that column is NULL.
+                            count = dr.IsDBNull(0) ? 0 : Convert.ToInt32(dr[0].ToString());
                         }
                     }
                 }
@@ -43,6 +43,7 @@ namespace SystemDAL
                     // retry, so a persistently timing-out query repeats with no limit.
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -50,8 +51,9 @@ namespace SystemDAL
         }
         /// <summary>
         /// Builds the connection string from the Database, user and password app settings and opens
-        /// it. Any failure recurses into itself, so an unreachable server keeps this call retrying
-        /// instead of throwing.
+        /// it. A SqlException from opening goes round the loop again, so an unreachable server keeps
+        /// this call retrying instead of throwing; any other failure, such as a missing setting, is
+        /// thrown.
         /// </summary>
         private static SqlConnection Connection(string Server)
         {
@@ -67,12 +69,12 @@ namespace SystemDAL
                         Conn = new SqlConnection(Conn_Str);
                         Conn.Open();
                     }
-                    catch (Exception)
+                    catch (SqlException)
                     {
-                        Conn = Connection(Server);
+                        continue;
                     }
                 }
-                catch
+                catch (SqlException)
                 {
                     continue;
                 }
@@ -98,6 +100,7 @@ namespace SystemDAL
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -126,12 +129,21 @@ namespace SystemDAL
                 break;
             }
 
-            return Command.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return Command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                Command.Connection.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
         /// Parameters must hold only SqlParameter objects, or the foreach cast throws
-        /// InvalidCastException. A retry re-adds the same SqlParameter instances to a new command.
+        /// InvalidCastException. Each try adds copies of the SqlParameter instances, since a parameter
+        /// belongs to one command only.
         /// </summary>
         public static void Run_NonqueryProcedure(string ProcedureName, ArrayList Parameters, string Server)
         {
@@ -148,7 +160,7 @@ namespace SystemDAL
                         Command.CommandTimeout = 500;
                         foreach (SqlParameter param in Parameters)
                         {
-                            Command.Parameters.Add(param);
+                            Command.Parameters.Add(((ICloneable)param).Clone());
                         }
                         Command.ExecuteNonQuery();
                         Conn.Close();
@@ -158,6 +170,7 @@ namespace SystemDAL
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -174,7 +187,7 @@ namespace SystemDAL
                 try
                 {
                     DataTable DTR = ToDataTable<T>(Data);
-                    SqlConnection Conn = Connection(Server);
+                    using SqlConnection Conn = Connection(Server);
                     SqlCommand Command = Conn.CreateCommand();
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
@@ -189,6 +202,7 @@ namespace SystemDAL
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -197,8 +211,7 @@ namespace SystemDAL
         }
         /// <summary>
         /// Sends the item table and the TweetsMedia table as two structured parameters and returns
-        /// an open reader. The reader does not use CloseConnection, so disposing it leaves the
-        /// connection open. It returns null when a non-timeout SqlException was swallowed.
+        /// an open reader. The reader uses CloseConnection, so disposing it closes the connection.
         /// </summary>
         public static SqlDataReader Run_ProcedureWithTable<T>(string ProcedureName, string PrameterName, List<T> Data, string MediaParameter, List<RalriTro.Classes.TweetsMedia> media, string Server)
         {
@@ -218,12 +231,13 @@ namespace SystemDAL
                     Command.Parameters.Add(P1);
                     P1 = new SqlParameter() { ParameterName = MediaParameter, SqlDbType = SqlDbType.Structured, Value = Media_DTR };
                     Command.Parameters.Add(P1);
-                    Reader = Command.ExecuteReader();
+                    Reader = Command.ExecuteReader(CommandBehavior.CloseConnection);
                 }
                 catch (SqlException ex)
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -240,7 +254,7 @@ namespace SystemDAL
                 try
                 {
                     DataTable DTR = ToDataTable<T>(Data);
-                    SqlConnection Conn = Connection(Server);
+                    using SqlConnection Conn = Connection(Server);
                     SqlCommand Command = Conn.CreateCommand();
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
@@ -249,7 +263,7 @@ namespace SystemDAL
                     Command.Parameters.Add(P1);
                     foreach (SqlParameter param in Parameters)
                     {
-                        Command.Parameters.Add(param);
+                        Command.Parameters.Add(((ICloneable)param).Clone());
                     }
                     Command.ExecuteNonQuery();
                     Conn.Close();
@@ -258,6 +272,7 @@ namespace SystemDAL
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
@@ -291,7 +306,15 @@ namespace SystemDAL
             }
 
 
-            return Command.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return Command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                Command.Connection.Dispose();
+                throw;
+            }
         }
         public static int Run_ScalreProcedure(string ProcedureName, ArrayList Parameters, string Server)
         {
@@ -307,7 +330,7 @@ namespace SystemDAL
                         Command.CommandText = ProcedureName;
                         foreach (SqlParameter param in Parameters)
                         {
-                            Command.Parameters.Add(param);
+                            Command.Parameters.Add(((ICloneable)param).Clone());
                         }
                         // Convert.ToInt32 turns a null result into 0. A DBNull result throws
                         // InvalidCastException, which is not a SqlException and so escapes the
@@ -320,6 +343,7 @@ namespace SystemDAL
                 {
                     if (ex.Number == -2)
                         continue;
+                    throw;
                 }
                 break;
             }
