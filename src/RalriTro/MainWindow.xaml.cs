@@ -125,7 +125,7 @@ namespace RalriTro
                                 DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, SecondServer).Dispose();
                             List<UpdateMedia> list3 = new List<UpdateMedia>();
                             tweetMediaList = new List<TweetsMedia>();
-                            int num3 = DB.AggrigateCommand(PagesCountProcedure, CommandType.StoredProcedure, FirstServer);
+                            int num3 = DB.AggregateCommand(PagesCountProcedure, CommandType.StoredProcedure, FirstServer);
                             for (int i = 0; i < num3; i++)
                             {
                                 DB.Run_NonqueryProcedure(MoveProcedure, new ArrayList(), FirstServer);

@@ -18,7 +18,7 @@ namespace SystemDAL
     {
 
 
-        public static int AggrigateCommand(string Sql_Command, CommandType Type, string Server)
+        public static int AggregateCommand(string Sql_Command, CommandType Type, string Server)
         {
             int count = 0;
 
@@ -180,7 +180,7 @@ namespace SystemDAL
         /// Sends Data as a single table-valued parameter. The columns come from T's public
         /// properties in descriptor order and must match the table type the procedure declares.
         /// </summary>
-        public static void Run_ProcedureWithTable<T>(string ProcedureName, string PrameterName, List<T> Data, string Server)
+        public static void Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, string Server)
         {
             while (true)
             {
@@ -193,7 +193,7 @@ namespace SystemDAL
                     Command.CommandText = ProcedureName;
                     // 5000 seconds is roughly 83 minutes before a timeout and retry.
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = PrameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     Command.ExecuteNonQuery();
                     Conn.Close();
@@ -213,7 +213,7 @@ namespace SystemDAL
         /// Sends the item table and the TweetsMedia table as two structured parameters and returns
         /// an open reader. The reader uses CloseConnection, so disposing it closes the connection.
         /// </summary>
-        public static SqlDataReader Run_ProcedureWithTable<T>(string ProcedureName, string PrameterName, List<T> Data, string MediaParameter, List<RalriTro.Classes.TweetsMedia> media, string Server)
+        public static SqlDataReader Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, string MediaParameter, List<RalriTro.Classes.TweetsMedia> media, string Server)
         {
             SqlDataReader Reader = null;
             while (true)
@@ -227,7 +227,7 @@ namespace SystemDAL
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = PrameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     P1 = new SqlParameter() { ParameterName = MediaParameter, SqlDbType = SqlDbType.Structured, Value = Media_DTR };
                     Command.Parameters.Add(P1);
@@ -247,7 +247,7 @@ namespace SystemDAL
         /// Same as the single-table overload, plus extra scalar parameters appended after the table
         /// parameter.
         /// </summary>
-        public static void Run_ProcedureWithTable<T>(string ProcedureName, string PrameterName, List<T> Data, ArrayList Parameters, string Server)
+        public static void Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, ArrayList Parameters, string Server)
         {
             while (true)
             {
@@ -259,7 +259,7 @@ namespace SystemDAL
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = PrameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     foreach (SqlParameter param in Parameters)
                     {
@@ -279,7 +279,7 @@ namespace SystemDAL
             return;
         }
         /// <summary>
-        /// Unlike Run_ScalreProcedure, the command has no explicit timeout, so the default of 30
+        /// Unlike Run_ScalarProcedure, the command has no explicit timeout, so the default of 30
         /// seconds applies. A timeout during ExecuteReader is not retried.
         /// </summary>
         public static SqlDataReader Run_ReaderProcedure(string ProcedureName, ArrayList Parameters, string Server)
@@ -316,7 +316,7 @@ namespace SystemDAL
                 throw;
             }
         }
-        public static int Run_ScalreProcedure(string ProcedureName, ArrayList Parameters, string Server)
+        public static int Run_ScalarProcedure(string ProcedureName, ArrayList Parameters, string Server)
         {
             int ID = 0;
             while (true)

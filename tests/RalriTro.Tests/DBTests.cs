@@ -10,7 +10,7 @@ namespace RalriTro.Tests
         public void Connection_ThrowsWhenItsSettingsAreMissing()
         {
             // The test host has no app settings: no retry can open a connection, so none is made.
-            Assert.Throws<NullReferenceException>(() => SystemDAL.DB.AggrigateCommand("GetNewsPapersCount", CommandType.StoredProcedure, "localhost"));
+            Assert.Throws<NullReferenceException>(() => SystemDAL.DB.AggregateCommand("GetNewsPapersCount", CommandType.StoredProcedure, "localhost"));
         }
     }
 }
