@@ -33,7 +33,7 @@ namespace RalriTro
         public static void GetTwitterFeeds(int DaysCount, string AccountProcedure, string InsertProcedure, string TweetParameter, string MediaParameter, string PagesCountProcedure, string MoveProcedure, string selectCommand, string UpdateTweets, string UpdateParameter, string DELETETempCompTweets, string ImageFolder)
         {
             SqlDataReader reader;
-            bool flag;
+            bool morePages;
             List<Tweets> tweetsList = new List<Tweets>();
             List<TweetsMedia> tweetMediaList = new List<TweetsMedia>();
             SingleUserAuthorizer authorizer = new SingleUserAuthorizer {
@@ -44,8 +44,7 @@ namespace RalriTro
                     OAuthTokenSecret = "YOUR_OAUTH_TOKEN_SECRET"
                 }
              };
-            SingleUserAuthorizer authorizer2 = authorizer;
-            TwitterContext twitterCtx = new TwitterContext(authorizer2);
+            TwitterContext twitterCtx = new TwitterContext(authorizer);
             List<Status> tweetsSearch = new List<Status>();
             List<Profiles> profilesList = new List<Profiles>();
             using (reader = DB.ReaderCommand(AccountProcedure, CommandType.StoredProcedure, FirstServer))
@@ -56,8 +55,8 @@ namespace RalriTro
                 }
             }
             DateTime LastDate = DateTime.Now.AddDays(DaysCount);
-            ulong maxId = 0L;
-            flag = true;
+            ulong maxId = 0;
+            morePages = true;
             int TweetID = 1;
             int MediaID = 1;
             foreach (Profiles profiles in profilesList)
@@ -65,41 +64,39 @@ namespace RalriTro
                 tweetMediaList = new List<TweetsMedia>();
                 tweetsList = new List<Tweets>();
                 tweetsSearch = new List<Status>();
-                flag = true;
+                morePages = true;
                 try
                 {
-                    List<Status> source;
-                    source = new List<Status>();
-                    source = (from tweet in twitterCtx.Status
-                        where (((((tweet.Type == StatusType.User) && tweet.IncludeEntities) && tweet.IncludeUserEntities) && (tweet.TweetMode == TweetMode.Extended)) && ((!tweet.IncludeRetweets && (tweet.ScreenName == profiles.ProfileId)) && (((profiles.TweetsCount != 0) && (tweet.CreatedAt >= LastDate)) && (tweet.Count == 200))))
-                        select tweet).ToList<Status>();
+                    List<Status> source = (from tweet in twitterCtx.Status
+                        where tweet.Type == StatusType.User && tweet.IncludeEntities && tweet.IncludeUserEntities && tweet.TweetMode == TweetMode.Extended && !tweet.IncludeRetweets && tweet.ScreenName == profiles.ProfileId && profiles.TweetsCount != 0 && tweet.CreatedAt >= LastDate && tweet.Count == 200
+                        select tweet).ToList();
                     if (source.Count > 0)
                     {
-                        maxId = ulong.Parse(source.Last<Status>().StatusID.ToString()) - 1UL;
+                        maxId = source.Last().StatusID - 1;
                         tweetsSearch.AddRange(source);
                     }
                     while (true)
                     {
                         if (twitterCtx.RateLimitRemaining == 0)
                         {
-                            flag = false;
+                            morePages = false;
                         }
                         else
                         {
                             source = (from tweet in twitterCtx.Status
-                                where (((((tweet.Type == StatusType.User) && tweet.IncludeEntities) && tweet.IncludeUserEntities) && (tweet.TweetMode == TweetMode.Extended)) && ((!tweet.IncludeRetweets && (tweet.ScreenName == profiles.ProfileId)) && ((((profiles.TweetsCount != 0) && (tweet.CreatedAt >= LastDate)) && (tweet.MaxID == maxId)) && (tweet.Count == 200))))
-                                select tweet).ToList<Status>();
+                                where tweet.Type == StatusType.User && tweet.IncludeEntities && tweet.IncludeUserEntities && tweet.TweetMode == TweetMode.Extended && !tweet.IncludeRetweets && tweet.ScreenName == profiles.ProfileId && profiles.TweetsCount != 0 && tweet.CreatedAt >= LastDate && tweet.MaxID == maxId && tweet.Count == 200
+                                select tweet).ToList();
                             if (source.Count == 0)
                             {
-                                flag = false;
+                                morePages = false;
                             }
                             else
                             {
-                                maxId = ulong.Parse(source.Last<Status>().StatusID.ToString()) - 1UL;
+                                maxId = source.Last().StatusID - 1;
                                 tweetsSearch.AddRange(source);
                             }
                         }
-                        if (!flag)
+                        if (!morePages)
                         {
                             foreach (Status tweet in tweetsSearch)
                             {
@@ -113,25 +110,25 @@ namespace RalriTro
                                 }
                                 if (tweet.Entities.MediaEntities.Count != 0)
                                 {
-                                    foreach (MediaEntity entity2 in tweet.ExtendedEntities.MediaEntities)
+                                    foreach (MediaEntity entity in tweet.ExtendedEntities.MediaEntities)
                                     {
-                                        tweetMediaList.Add(new TweetsMedia { Mediaurl = entity2.MediaUrl, Type = entity2.Type, ID = MediaID++, TweetID = TweetID, Mediapath = (entity2.Type == "photo") ? (Guid.NewGuid().ToString() + ".jpg") : entity2.MediaUrl });
+                                        tweetMediaList.Add(new TweetsMedia { Mediaurl = entity.MediaUrl, Type = entity.Type, ID = MediaID++, TweetID = TweetID, Mediapath = (entity.Type == "photo") ? (Guid.NewGuid().ToString() + ".jpg") : entity.MediaUrl });
                                     }
                                 }
-                                tweetsList.Add(new Tweets { message = tweet.FullText, link = (tweet.Entities.UrlEntities.Count != 0) ? tweet.Entities.UrlEntities.FirstOrDefault<UrlEntity>().Url : "", created_time = tweet.CreatedAt, description = "", inreplystatusid = tweet.InReplyToStatusID.ToString(), picture = (tweet.ExtendedEntities.MediaEntities.Count != 0) ? tweet.ExtendedEntities.MediaEntities.FirstOrDefault<MediaEntity>().MediaUrl : "", postcode = tweet.StatusID.ToString(), profile_id = profiles.ID, id = TweetID++, IsRetweet = (tweet.Text == null) && tweet.FullText.StartsWith("RT") });
+                                tweetsList.Add(new Tweets { message = tweet.FullText, link = (tweet.Entities.UrlEntities.Count != 0) ? tweet.Entities.UrlEntities.FirstOrDefault().Url : "", created_time = tweet.CreatedAt, description = "", inreplystatusid = tweet.InReplyToStatusID.ToString(), picture = (tweet.ExtendedEntities.MediaEntities.Count != 0) ? tweet.ExtendedEntities.MediaEntities.FirstOrDefault().MediaUrl : "", postcode = tweet.StatusID.ToString(), profile_id = profiles.ID, id = TweetID++, IsRetweet = (tweet.Text == null) && tweet.FullText.StartsWith("RT") });
                             }
                             DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, FirstServer).Dispose();
                             if ( ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
                                 DB.Run_ProcedureWithTable<Tweets>(InsertProcedure, TweetParameter, tweetsList, MediaParameter, tweetMediaList, SecondServer).Dispose();
-                            List<UpdateMedia> list3 = new List<UpdateMedia>();
+                            List<UpdateMedia> copiedMedia = new List<UpdateMedia>();
                             tweetMediaList = new List<TweetsMedia>();
-                            int num3 = DB.AggregateCommand(PagesCountProcedure, CommandType.StoredProcedure, FirstServer);
-                            for (int i = 0; i < num3; i++)
+                            int loopsCount = DB.AggregateCommand(PagesCountProcedure, CommandType.StoredProcedure, FirstServer);
+                            for (int i = 0; i < loopsCount; i++)
                             {
                                 DB.Run_NonqueryProcedure(MoveProcedure, new ArrayList(), FirstServer);
                                 if (ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
                                     DB.Run_NonqueryProcedure(MoveProcedure, new ArrayList(), SecondServer);
-                                list3 = new List<UpdateMedia>();
+                                copiedMedia = new List<UpdateMedia>();
                                 List<int> failedTweets = new List<int>();
                                 tweetMediaList = new List<TweetsMedia>();
                                 using (reader = DB.ReaderCommand(selectCommand, CommandType.Text, FirstServer))
@@ -154,13 +151,13 @@ namespace RalriTro
                                             failedTweets.Add(media.TweetID);
                                         }
                                     }
-                                    list3.Add(new UpdateMedia { TweetID = media.TweetID });
+                                    copiedMedia.Add(new UpdateMedia { TweetID = media.TweetID });
                                 }
                                 // A tweet whose photo failed to download stays uncopied, so it is tried again.
-                                list3.RemoveAll(x => failedTweets.Contains(x.TweetID));
-                                DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, list3, FirstServer);
+                                copiedMedia.RemoveAll(x => failedTweets.Contains(x.TweetID));
+                                DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, copiedMedia, FirstServer);
                                 if (ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
-                                    DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, list3, SecondServer);
+                                    DB.Run_ProcedureWithTable<UpdateMedia>(UpdateTweets, UpdateParameter, copiedMedia, SecondServer);
                             }
                             DB.Run_NonqueryProcedure(DELETETempCompTweets, new ArrayList(), FirstServer);
                             if (ConfigurationSettings.AppSettings["InsertServer10"].ToString() == "true")
@@ -195,15 +192,15 @@ namespace RalriTro
             }
         }
         // Comp Tweet
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void CompTweets_Click(object sender, RoutedEventArgs e)
         {
             BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += new DoWorkEventHandler(this.Work_DoWork);
+            worker.DoWork += new DoWorkEventHandler(this.CompTweets_DoWork);
             worker.WorkerReportsProgress = true;
             worker.RunWorkerAsync();
         }
 
-        private void Work_DoWork(object sender, DoWorkEventArgs e)
+        private void CompTweets_DoWork(object sender, DoWorkEventArgs e)
         {
             while (true)
             {
@@ -217,14 +214,14 @@ namespace RalriTro
             }
         }
         // Tweets
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Tweets_Click(object sender, RoutedEventArgs e)
         {
             BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += new DoWorkEventHandler(this.Work_DoWork1);
+            worker.DoWork += new DoWorkEventHandler(this.Tweets_DoWork);
             worker.WorkerReportsProgress = true;
             worker.RunWorkerAsync();
         }
-        private void Work_DoWork1(object sender, DoWorkEventArgs e)
+        private void Tweets_DoWork(object sender, DoWorkEventArgs e)
         {
             while (true)
             {
@@ -237,7 +234,7 @@ namespace RalriTro
                 }
             }
         }
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ProfilePictures_Click(object sender, RoutedEventArgs e)
         {
             SingleUserAuthorizer authorizer = new SingleUserAuthorizer {
                 CredentialStore = new InMemoryCredentialStore { 
@@ -247,8 +244,7 @@ namespace RalriTro
                     OAuthTokenSecret = "YOUR_OAUTH_TOKEN_SECRET"
                 }
             };
-            SingleUserAuthorizer authorizer2 = authorizer;
-            TwitterContext twitterCtx = new TwitterContext(authorizer2);
+            TwitterContext twitterCtx = new TwitterContext(authorizer);
             List<Profiles> profilesList = new List<Profiles>();
             using (SqlDataReader reader = DB.ReaderCommand("GetAllAccounts2", CommandType.StoredProcedure, FirstServer))
             {
@@ -261,11 +257,10 @@ namespace RalriTro
             {
                 try
                 {
-                    List<Status> source = new List<Status>();
-                    source = (from tweet in twitterCtx.Status
-                        where (((((tweet.Type == StatusType.User) && tweet.IncludeEntities) && tweet.IncludeUserEntities) && (tweet.TweetMode == TweetMode.Extended)) && ((!tweet.IncludeRetweets && (tweet.ScreenName == profiles.ProfileId)) && (tweet.Count == 1)))
-                        select tweet).ToList<Status>();
-                    profiles.ProfilePicture = source.FirstOrDefault<Status>()?.User.ProfileImageUrl;
+                    List<Status> source = (from tweet in twitterCtx.Status
+                        where tweet.Type == StatusType.User && tweet.IncludeEntities && tweet.IncludeUserEntities && tweet.TweetMode == TweetMode.Extended && !tweet.IncludeRetweets && tweet.ScreenName == profiles.ProfileId && tweet.Count == 1
+                        select tweet).ToList();
+                    profiles.ProfilePicture = source.FirstOrDefault()?.User.ProfileImageUrl;
                     profiles.IsSuspended = false;
                 }
                 catch
