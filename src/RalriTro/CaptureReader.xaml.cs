@@ -42,21 +42,21 @@ namespace RalriTro
 
     private void Work_DoWork(object sender, DoWorkEventArgs e)
     {
-      int num1 = 0;
+      int pagesCount = 0;
       using (SqlDataReader sqlDataReader = SystemDAL.DB.ReaderCommand("GetNewsPapersCount", CommandType.StoredProcedure, this.FirstServer))
       {
         while (sqlDataReader.Read())
-          num1 = Convert.ToInt32(sqlDataReader["PagesCount"].ToString());
+          pagesCount = Convert.ToInt32(sqlDataReader["PagesCount"].ToString());
       }
       // One worker is started for each page number from 1 to PagesCount. If the procedure returns
       // several rows, the last row's value is the one used.
-      for (int key = 1; key <= num1; ++key)
+      for (int pageNumber = 1; pageNumber <= pagesCount; ++pageNumber)
       {
         BackgroundWorker backgroundWorker = new BackgroundWorker();
         // The worker-to-page map is written here and read in MainWork_DoWork from other threads,
         // so every access is made under a lock on Pages.
         lock (this.Pages)
-          this.Pages.Add(backgroundWorker, key);
+          this.Pages.Add(backgroundWorker, pageNumber);
         backgroundWorker.DoWork += new DoWorkEventHandler(this.MainWork_DoWork);
         backgroundWorker.WorkerReportsProgress = true;
         backgroundWorker.RunWorkerAsync();
@@ -67,7 +67,7 @@ namespace RalriTro
     {
       try
       {
-        BackgroundWorker key = (BackgroundWorker) sender;
+        BackgroundWorker worker = (BackgroundWorker) sender;
         int pageNumber = 0;
         // The page for this worker is looked up by the worker instance. If the worker is not
         // found, pageNumber stays 0.
@@ -75,7 +75,7 @@ namespace RalriTro
         {
           foreach (KeyValuePair<BackgroundWorker, int> page in this.Pages)
           {
-            if (page.Key == key)
+            if (page.Key == worker)
             {
               pageNumber = page.Value;
               break;
@@ -100,15 +100,15 @@ namespace RalriTro
       {
         try
         {
-          FirefoxDriver firefoxDriver = (FirefoxDriver) null;
+          FirefoxDriver firefoxDriver = null;
           try
           {
             ArrayList arrayList = new ArrayList();
-            arrayList.Add((object) new SqlParameter()
+            arrayList.Add(new SqlParameter()
             {
               ParameterName = "@PageNumber",
               SqlDbType = SqlDbType.Int,
-              SqlValue = (object) PageNumber
+              SqlValue = PageNumber
             });
             List<Classes.ReaderSystem.Website> websiteList = new List<Classes.ReaderSystem.Website>();
             using (SqlDataReader sqlDataReader = SystemDAL.DB.Run_ReaderProcedure("GetNewsDepartments", arrayList, this.FirstServer))
@@ -156,8 +156,8 @@ namespace RalriTro
             {
               try
               {
-                ((RemoteWebDriver) firefoxDriver).Quit();
-                ((RemoteWebDriver) firefoxDriver).Dispose();
+                firefoxDriver.Quit();
+                firefoxDriver.Dispose();
               }
               catch
               {
@@ -166,35 +166,34 @@ namespace RalriTro
                 continue;
               }
             }
-            IWebElement webElement = (IWebElement) null;
-            HtmlNode htmlNode = (HtmlNode) null;
-            string empty1 = string.Empty;
-            string empty2 = string.Empty;
-            bool flag1 = false;
+            IWebElement webElement = null;
+            HtmlNode htmlNode = null;
+            string body = string.Empty;
+            string dateText = string.Empty;
+            bool nextPage = false;
 
-            List<Classes.ReaderSystem.Website> list = websiteList;
-            foreach (Classes.ReaderSystem.Website website in list)
+            foreach (Classes.ReaderSystem.Website website in websiteList)
             {
-              flag1 = false;
+              nextPage = false;
               try
               {
                 FirefoxOptions firefoxOptions = new FirefoxOptions();
                 FirefoxProfile profile = new FirefoxProfile();
                 firefoxOptions.Profile = profile;
-                RemoteSessionSettings sessionSettings = new RemoteSessionSettings((DriverOptions) firefoxOptions, Array.Empty<DriverOptions>());
+                RemoteSessionSettings sessionSettings = new RemoteSessionSettings(firefoxOptions);
                 string profileDirectory = profile.ProfileDirectory;
                 firefoxOptions.Profile.Clean();
                 if (!website.IsPaging)
-                  ((RemoteWebDriver) firefoxDriver).Navigate().GoToUrl(website.Link);
+                  firefoxDriver.Navigate().GoToUrl(website.Link);
                 else
-                  ((RemoteWebDriver) firefoxDriver).Navigate().GoToUrl(string.Format(website.Link, (object) website.PageNumber.ToString()));
+                  firefoxDriver.Navigate().GoToUrl(string.Format(website.Link, website.PageNumber.ToString()));
                 List<Classes.ReaderSystem.News> news = new List<Classes.ReaderSystem.News>();
                 while (true)
                 {
                   try
                   {
                     if (!string.IsNullOrEmpty(website.AddToRemove))
-                      ((RemoteWebDriver) firefoxDriver).ExecuteScript("return document.getElementById('" + website.AddToRemove + "').remove();", Array.Empty<object>());
+                      firefoxDriver.ExecuteScript("return document.getElementById('" + website.AddToRemove + "').remove();");
                   }
                   catch
                   {
@@ -209,19 +208,16 @@ namespace RalriTro
                         {
                           try
                           {
-                            webElement = ((RemoteWebDriver) firefoxDriver).FindElement(By.CssSelector(website.MoreArticles));
+                            webElement = firefoxDriver.FindElement(By.CssSelector(website.MoreArticles));
                           }
                           catch (Exception ex)
                           {
-                            webElement = ((RemoteWebDriver) firefoxDriver).FindElement(By.CssSelector(website.MoreArticles2));
+                            webElement = firefoxDriver.FindElement(By.CssSelector(website.MoreArticles2));
                           }
                           int num = 0;
                           while (true)
                           {
-                            ((RemoteWebDriver) firefoxDriver).ExecuteScript(website.Script, new object[1]
-                            {
-                              (object) webElement
-                            });
+                            firefoxDriver.ExecuteScript(website.Script, webElement);
                             // The pause after each load-more script gives the page time to add
                             // items. The script runs MoreCount + 1 times in total.
                             Thread.Sleep(5000);
@@ -239,24 +235,24 @@ namespace RalriTro
                     else
                     {
                       // For paged sites, the page number is only advanced after a pass has set
-                      // flag1, meaning the collected dates were still recent. The first pass uses
+                      // nextPage, meaning the collected dates were still recent. The first pass uses
                       // the configured PageNumber.
-                      if (flag1)
+                      if (nextPage)
                         website.PageNumber += website.PageIncreasBy;
-                      ((RemoteWebDriver) firefoxDriver).Navigate().GoToUrl(string.Format(website.Link, (object) website.PageNumber.ToString()));
+                      firefoxDriver.Navigate().GoToUrl(string.Format(website.Link, website.PageNumber.ToString()));
                     }
                   }
                   else if (website.IsButton && !website.IsPaging)
                   {
                     try
                     {
-                      ((RemoteWebDriver) firefoxDriver).FindElementByCssSelector(website.MoreArticles).Click();
+                      firefoxDriver.FindElementByCssSelector(website.MoreArticles).Click();
                     }
                     catch
                     {
                       try
                       {
-                        ((RemoteWebDriver) firefoxDriver).FindElementByCssSelector(website.MoreArticles2).Click();
+                        firefoxDriver.FindElementByCssSelector(website.MoreArticles2).Click();
                       }
                       catch (Exception ex)
                       {
@@ -269,21 +265,20 @@ namespace RalriTro
                   {
                     try
                     {
-                      HtmlDocument doc = (HtmlDocument) null;
+                      HtmlDocument doc = null;
                       string ImageUrl = "";
                       System.DateTime publishDate = System.DateTime.Now;
-                      string empty3 = string.Empty;
-                      string empty4 = string.Empty;
+                      string writer = string.Empty;
+                      string link = string.Empty;
 
-                      foreach (IWebElement element in ((RemoteWebDriver) firefoxDriver).FindElements(By.CssSelector(website.BlockItem)))
+                      foreach (IWebElement element in firefoxDriver.FindElements(By.CssSelector(website.BlockItem)))
                       {
                         try
                         {
-                          empty4 = Uri.UnescapeDataString(element.GetAttribute(website.Attribute));
+                          link = Uri.UnescapeDataString(element.GetAttribute(website.Attribute));
                           // Links are compared with "https" folded to "http", so the same article
                           // served over either scheme is collected only once per site pass.
-                          if (Enumerable.ToList<Classes.ReaderSystem.News>(Enumerable.Where<Classes.ReaderSystem.News>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, bool>) (x => x.Link.Replace("https", "http") == empty4.Replace("https", "http"))))
-                              .Count == 0)
+                          if (news.Count(x => x.Link.Replace("https", "http") == link.Replace("https", "http")) == 0)
                             news.Add(new Classes.ReaderSystem.News()
                             {
                               Link = Uri.UnescapeDataString(element.GetAttribute(website.Attribute))
@@ -296,14 +291,13 @@ namespace RalriTro
 
                       // Only links without a PublishDate are processed, so links already handled
                       // in an earlier load-more round are not fetched again.
-                      foreach (Classes.ReaderSystem.News news1 in Enumerable.Where<Classes.ReaderSystem.News>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, bool>) (x => x.PublishDate == null)))
+                      foreach (Classes.ReaderSystem.News news1 in news.Where(x => x.PublishDate == null))
                       {
                         try
                         {
-                          empty1 = string.Empty;
+                          body = string.Empty;
 
-                          if (Enumerable.ToList<Classes.ReaderSystem.News>(Enumerable.Where<Classes.ReaderSystem.News>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, bool>) (x => x.Link == news1.Link && !string.IsNullOrEmpty(x.Body) && x.PublishDate != null)))
-                              .Count != 0)
+                          if (news.Count(x => x.Link == news1.Link && !string.IsNullOrEmpty(x.Body) && x.PublishDate != null) != 0)
                             continue;
                           // The link is stored in its http form. The later duplicate and image
                           // checks, and LinkExist, compare against this form.
@@ -320,35 +314,35 @@ namespace RalriTro
                             // "T" separator of an ISO-style value is replaced with a space.
                             // Otherwise the element text is used, with line breaks, non-breaking
                             // space entities and Arabic commas removed.
-                            empty2 = website.IsDateAttr ? htmlNode.Attributes[website.PublishDateFieldValue].Value.Replace("T", " ") : HtmlNodeSelection.QuerySelector(doc.DocumentNode.ChildNodes["html"], website.PublishDateSelector).InnerText.Replace("\n", "").Replace("&nbsp;", " ").Replace("،", "");
+                            dateText = website.IsDateAttr ? htmlNode.Attributes[website.PublishDateFieldValue].Value.Replace("T", " ") : HtmlNodeSelection.QuerySelector(doc.DocumentNode.ChildNodes["html"], website.PublishDateSelector).InnerText.Replace("\n", "").Replace("&nbsp;", " ").Replace("،", "");
 
                             if (website.periodical == 2652)
-                              empty2 = empty2.Replace(" بتوقيت أبوظبي", "").Replace(" -", "").Replace("آخر تحديث ", "");
+                              dateText = dateText.Replace(" بتوقيت أبوظبي", "").Replace(" -", "").Replace("آخر تحديث ", "");
                             else if (website.periodical == 2873 || website.periodical == 2589 || website.periodical == 1125 || website.periodical == 2817 || website.periodical == 2732 || website.periodical == 2718 || website.periodical == 2852 || website.periodical == 2962 || website.periodical == 2847 || website.periodical == 2605 || website.periodical == 2864)
                             {
                               if (website.periodical == 2732)
-                                empty2 = empty2.Replace("الخميس", "Thursday").Replace("الجمعة", "Friday").Replace("السبت", "Saturday").Replace("الاحد", "Sunday").Replace("الأحد", "Sunday").Replace("الاثنين", "Monday").Replace("الثلاثاء", "Tuesday").Replace("الأربعاء", "wednesday").Replace("الاربعاء", "wednesday");
+                                dateText = dateText.Replace("الخميس", "Thursday").Replace("الجمعة", "Friday").Replace("السبت", "Saturday").Replace("الاحد", "Sunday").Replace("الأحد", "Sunday").Replace("الاثنين", "Monday").Replace("الثلاثاء", "Tuesday").Replace("الأربعاء", "wednesday").Replace("الاربعاء", "wednesday");
                               else if (website.periodical == 2847)
-                                empty2 = empty2.Split('|')[1].Replace(" - ", "/").Replace("يناير", "1").Replace("فبراير", "2").Replace("مارس", "3").Replace("ابريل", "4").Replace("مايو", "5").Replace("يونيو", "6").Replace("يوليو", "7").Replace("أغسطس", "8").Replace("اغسطس", "8").Replace("سبتمبر", "9").Replace("أكتوبر", "10").Replace("اكتوبر", "10").Replace("نوفمبر", "11").Replace("ديسمبر", "12").Replace("م", "").Replace("ص", "").Replace("  ", " ");
+                                dateText = dateText.Split('|')[1].Replace(" - ", "/").Replace("يناير", "1").Replace("فبراير", "2").Replace("مارس", "3").Replace("ابريل", "4").Replace("مايو", "5").Replace("يونيو", "6").Replace("يوليو", "7").Replace("أغسطس", "8").Replace("اغسطس", "8").Replace("سبتمبر", "9").Replace("أكتوبر", "10").Replace("اكتوبر", "10").Replace("نوفمبر", "11").Replace("ديسمبر", "12").Replace("م", "").Replace("ص", "").Replace("  ", " ");
                               else if (website.periodical == 2873)
                               {
                                 // Arabic month names are replaced with "/n/" so that a text like
                                 // "17 مايو 2023" becomes "17/5/2023". The surrounding spaces are
                                 // part of the match, so a month name without spaces on both sides
                                 // is left as it is. Weekday names are removed.
-                                empty2 = empty2.Replace(" يناير ", "/1/").Replace(" فبراير ", "/2/").Replace(" مارس ", "/3/")
+                                dateText = dateText.Replace(" يناير ", "/1/").Replace(" فبراير ", "/2/").Replace(" مارس ", "/3/")
                                   .Replace(" إبريل ", "/4/").Replace(" ابريل ", "/4/").Replace(" أبريل ", "/4/")
                                   .Replace(" مايو ", "/5/").Replace(" يونيو ", "/6/").Replace(" يوليو ", "/7/")
                                   .Replace(" أغسطس ", "/8/").Replace(" اغسطس ", "/8/").Replace(" سبتمبر ", "/9/")
                                   .Replace(" أكتوبر ", "/10/").Replace(" اكتوبر ", "/10/").Replace(" نوفمبر ", "/11/").Replace(" ديسمبر ", "/12/")
                                   .Replace("الخميس", "").Replace("الجمعة", "").Replace("السبت", "").Replace("الاحد", "").Replace("الأحد", "")
                                   .Replace("الاثنين", "").Replace("الإثنين", "").Replace("الثلاثاء", "").Replace("الأربعاء", "").Replace("الاربعاء", "");
-                                empty2 = Classes.ReaderSystem.DateAndNumbers.ConvertToWesternArabicNumerals(empty2);
+                                dateText = Classes.ReaderSystem.DateAndNumbers.ConvertToWesternArabicNumerals(dateText);
                                 // The Arabic PM and AM markers are turned into PM and AM so that a
                                 // "tt" element in DateFormat can parse them. This runs after the
                                 // digit conversion, so the markers are still the original letters
                                 // at this point.
-                                empty2 = empty2.Replace("م", "PM").Replace("ص", "AM");
+                                dateText = dateText.Replace("م", "PM").Replace("ص", "AM");
                               }
                               // The cleaned text is parsed once below with website.DateFormat.
                             }
@@ -360,7 +354,7 @@ namespace RalriTro
                               // "-n-". The longer phrase for the sixth month is replaced first,
                               // with its surrounding spaces, so a shorter variant does not match
                               // part of it.
-                              empty2 = empty2.Replace(" جمادى الآخرة ", "-6-").Replace("محرم", "-1-").Replace("صفر", "-2-")
+                              dateText = dateText.Replace(" جمادى الآخرة ", "-6-").Replace("محرم", "-1-").Replace("صفر", "-2-")
                                 .Replace("ربيع اول", "-3-").Replace("ربيع أول", "-3-").Replace("ربيع الاول", "-3-").Replace("ربيع الأول", "-3-")
                                 .Replace("ربيع ثانى", "-4-").Replace("ربيع الثانى", "-4-")
                                 .Replace("جمادى الاولى", "-5-").Replace("جمادى الآول", "-5-").Replace("جمادى الأولى", "-5-").Replace("جمادى اول", "-5-")
@@ -368,28 +362,27 @@ namespace RalriTro
                                 .Replace("جمادى الاخرة", "-6-").Replace("جمادى الآخر", "-6-").Replace("جمادى الأخرة", "-6-").Replace("جمادى ثانى", "-6-").Replace("جمادى الثانى", "-6-")
                                 .Replace("رجب", "-7-").Replace("شعبان", "-8-").Replace("رمضان", "-9-").Replace("شوال", "-10-")
                                 .Replace("ذو القعدة", "-11-").Replace("ذى القعدة", "-11-").Replace("ذو الحجة", "-12-").Replace("ذى الحجة", "-12-");
-                              empty2 = empty2.Replace("مساءً", " ").Replace("صباحًا", " ");
-                              empty2 = empty2.Replace("الخميس", "").Replace("الجمعة", "").Replace("السبت", "").Replace("الاحد", "").Replace("الأحد", "")
+                              dateText = dateText.Replace("مساءً", " ").Replace("صباحًا", " ");
+                              dateText = dateText.Replace("الخميس", "").Replace("الجمعة", "").Replace("السبت", "").Replace("الاحد", "").Replace("الأحد", "")
                                 .Replace("الاثنين", "").Replace("الأثنين", "").Replace("الثلاثاء", "").Replace("الأربعاء", "").Replace("الاربعاء", "")
                                 .Replace(" -", "-").Replace("- ", "-");
                               // After the cleanup, the second space-separated token must be the
                               // Hijri date, such as "5-9-1445". It is parsed with the ar-SA
                               // culture set to the Hijri calendar.
-                              empty2 = empty2.Split(' ')[1];
+                              dateText = dateText.Split(' ')[1];
                               cultureInfo.DateTimeFormat.Calendar = new HijriCalendar();
-                              string s = "d-M-yyyy";
-                              empty2 = System.DateTime.ParseExact(empty2, s, (IFormatProvider) cultureInfo).ToString();
+                              dateText = System.DateTime.ParseExact(dateText, "d-M-yyyy", cultureInfo).ToString();
                             }
                             else
                             {
-                              empty2 = System.DateTime.ParseExact(empty2.ToString(), website.DateFormat, (IFormatProvider) CultureInfo.InvariantCulture).ToString();
+                              dateText = System.DateTime.ParseExact(dateText, website.DateFormat, CultureInfo.InvariantCulture).ToString();
                             }
                             try
                             {
                               // GetDate turns the text into the final date using the site's
                               // DateType. If it fails, publishDate stays at DateTime.Now, so the
                               // article is kept and dated to the moment of capture.
-                              publishDate = Classes.ReaderSystem.DateAndNumbers.GetDate(website.DateType, empty2);
+                              publishDate = Classes.ReaderSystem.DateAndNumbers.GetDate(website.DateType, dateText);
                             }
                             catch (Exception ex)
                             {
@@ -397,8 +390,8 @@ namespace RalriTro
                           }
                           else
                           {
-                            string[] strArray = news1.Link.Split('/');
-                            publishDate = new System.DateTime(int.Parse(strArray[3]), int.Parse(strArray[4]), int.Parse(strArray[5]));
+                            string[] linkParts = news1.Link.Split('/');
+                            publishDate = new System.DateTime(int.Parse(linkParts[3]), int.Parse(linkParts[4]), int.Parse(linkParts[5]));
                           }
                           news1.PublishDate = publishDate.ToString();
                           // Links already stored for this periodical are skipped. Their
@@ -419,17 +412,17 @@ namespace RalriTro
                           // This check compares the link and the image URL against the collected
                           // list. The current entry has no ImageUrl yet, so the check only skips
                           // it when another entry already holds the same link with this image.
-                          if (Enumerable.Count<Classes.ReaderSystem.News>(Enumerable.ToList<Classes.ReaderSystem.News>(Enumerable.Where<Classes.ReaderSystem.News>(news, (Func<Classes.ReaderSystem.News, bool>) (x => x.Link == news1.Link.Replace("https", "http") && x.ImageUrl == ImageUrl)))) == 0)
+                          if (news.Count(x => x.Link == news1.Link.Replace("https", "http") && x.ImageUrl == ImageUrl) == 0)
                           {
                             if (website.BodySelector != "")
                             {
                               foreach (HtmlNode node in HtmlNodeSelection.QuerySelectorAll(doc.DocumentNode.ChildNodes["html"], website.BodySelector))
-                                empty1 = string.Format("{0}{1}\n", empty1, node.InnerText);
+                                body = string.Format("{0}{1}\n", body, node.InnerText);
                             }
                             news1.Title = HtmlNodeSelection.QuerySelector(doc.DocumentNode.ChildNodes["html"], website.TitleSelector).InnerText;
                             news1.ImageUrl = ImageUrl;
-                            news1.Writer = empty3;
-                            news1.Body = empty1;
+                            news1.Writer = writer;
+                            news1.Body = body;
                             news1.PostedDate = DateTime.Now.ToString();
                             news1.Periodical = website.periodical;
                             news1.ClassID = website.ClassId;
@@ -457,8 +450,8 @@ namespace RalriTro
                       // dated before the 8th counts as old. Links whose PublishDate is not set,
                       // because they failed to open or parse, are passed over. If no link has a
                       // date, an exception is thrown and handled by the outer catch.
-                      System.DateTime lastDate = System.DateTime.Parse(Enumerable.Last<string>(Enumerable.Select<Classes.ReaderSystem.News, string>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, string>) (x => x.PublishDate)), (Func<string, bool>) (x => x != null)));
-                      bool isOld = lastDate.Date < System.DateTime.Now.Date.AddDays((double) int.Parse(ConfigurationSettings.AppSettings["DaysCount"]));
+                      System.DateTime lastDate = System.DateTime.Parse(news.Select(x => x.PublishDate).Last(x => x != null));
+                      bool isOld = lastDate.Date < System.DateTime.Now.Date.AddDays(int.Parse(ConfigurationSettings.AppSettings["DaysCount"]));
 
                       if (!isOld)
                       {
@@ -466,12 +459,10 @@ namespace RalriTro
                         // object lives only for this pass, so the change is not saved.
                         if (website.IsButton && !website.IsPaging)
                         {
-                          Classes.ReaderSystem.Website website1 = website;
-                          int moreCount = website1.MoreCount;
-                          website1.MoreCount = moreCount + 1;
+                          ++website.MoreCount;
                         }
                         if (website.IsPaging)
-                          flag1 = true;
+                          nextPage = true;
                         // Sites marked IsSinglePage, and rounds that collected no new link, are
                         // not loaded further. They go straight to GetData even when their dates
                         // are recent.
@@ -483,7 +474,7 @@ namespace RalriTro
                       }
                       // Only articles that have a body are sent on. Entries that were skipped or
                       // that failed to parse have no body and are dropped here.
-                      List<Classes.ReaderSystem.News> getNews = Enumerable.ToList<Classes.ReaderSystem.News>(Enumerable.Where<Classes.ReaderSystem.News>((IEnumerable<Classes.ReaderSystem.News>) news, (Func<Classes.ReaderSystem.News, bool>) (x => !string.IsNullOrEmpty(x.Body))));
+                      List<Classes.ReaderSystem.News> getNews = news.Where(x => !string.IsNullOrEmpty(x.Body)).ToList();
                       this.GetData(getNews, website.DateType, website.Site, website.DateFormat);
                       break;
                     }
@@ -512,8 +503,8 @@ namespace RalriTro
           // starts a fresh instance.
           try
           {
-            ((RemoteWebDriver) firefoxDriver).Quit();
-            ((RemoteWebDriver) firefoxDriver).Dispose();
+            firefoxDriver.Quit();
+            firefoxDriver.Dispose();
           }
           catch
           {
@@ -541,10 +532,10 @@ namespace RalriTro
         List<Classes.ReaderSystem.InsertedNews> insertedNewsList = new List<Classes.ReaderSystem.InsertedNews>();
         using (new Classes.ReaderSystem.InsertedNews())
         {
-          string str1 = "";
-          string str2 = "";
-          string str3 = ConfigurationSettings.AppSettings["ImageFolder"];
-          string str4 = ConfigurationSettings.AppSettings["ThumbImageFolder"];
+          string imageUrl = "";
+          string imageFile = "";
+          string imageFolder = ConfigurationSettings.AppSettings["ImageFolder"];
+          string thumbFolder = ConfigurationSettings.AppSettings["ThumbImageFolder"];
           using (List<Classes.ReaderSystem.News>.Enumerator enumerator = getNews.GetEnumerator())
           {
             while (enumerator.MoveNext())
@@ -552,51 +543,51 @@ namespace RalriTro
               Classes.ReaderSystem.News current = enumerator.Current;
               try
               {
-                str3 = ConfigurationSettings.AppSettings["ImageFolder"];
-                str4 = ConfigurationSettings.AppSettings["ThumbImageFolder"];
+                imageFolder = ConfigurationSettings.AppSettings["ImageFolder"];
+                thumbFolder = ConfigurationSettings.AppSettings["ThumbImageFolder"];
                 // The site value becomes a bare host, with "/ar" and slashes removed, and is used
                 // to turn relative image paths into absolute ones. It is reassigned on every item,
                 // but after the first pass it no longer changes.
                 website = website.Replace("/ar", "").Replace("/", "");
                 if (current.Periodical == 2817)
-                  str1 = current.ImageUrl.Replace("http://riyadhpost.live#", "");
+                  imageUrl = current.ImageUrl.Replace("http://riyadhpost.live#", "");
                 if (current.Periodical == 2962 || current.Periodical == 2864 || current.Periodical == 2845)
-                  str1 = current.ImageUrl;
+                  imageUrl = current.ImageUrl;
                 if (current.Periodical != 2845 && current.Periodical != 2817 && current.Periodical != 2962 && current.Periodical != 2864)
-                  str1 = current.ImageUrl.StartsWith("data:image") ? current.ImageUrl : (current.ImageUrl.Contains(website) ? current.ImageUrl : "http://" + website + current.ImageUrl);
-                string str5 = System.Guid.NewGuid().ToString();
-                string str6 = System.DateTime.Parse(current.PublishDate).Year.ToString() + "-" + System.DateTime.Parse(current.PublishDate).Month.ToString("00") + "-" + System.DateTime.Parse(current.PublishDate).Day.ToString("00");
+                  imageUrl = current.ImageUrl.StartsWith("data:image") ? current.ImageUrl : (current.ImageUrl.Contains(website) ? current.ImageUrl : "http://" + website + current.ImageUrl);
+                string imageName = System.Guid.NewGuid().ToString();
+                string dateFolder = System.DateTime.Parse(current.PublishDate).Year.ToString() + "-" + System.DateTime.Parse(current.PublishDate).Month.ToString("00") + "-" + System.DateTime.Parse(current.PublishDate).Day.ToString("00");
                 // Images are filed by publish date, as in
                 // Filterd_News/2023/2023-05-17/newsimages/. PublishDate must therefore parse with
                 // the current culture.
-                string str7 = str3 + "/Filterd_News/" + System.DateTime.Parse(current.PublishDate).Year.ToString() + "/" + str6 + "/newsimages/";
-                string str8 = str4 + "/Filterd_News/" + System.DateTime.Parse(current.PublishDate).Year.ToString() + "/" + str6 + "/smallimages/";
-                if (!Directory.Exists(str7))
-                  Directory.CreateDirectory(str7);
-                if (!Directory.Exists(str8))
-                  Directory.CreateDirectory(str8);
+                string newsImagesFolder = imageFolder + "/Filterd_News/" + System.DateTime.Parse(current.PublishDate).Year.ToString() + "/" + dateFolder + "/newsimages/";
+                string smallImagesFolder = thumbFolder + "/Filterd_News/" + System.DateTime.Parse(current.PublishDate).Year.ToString() + "/" + dateFolder + "/smallimages/";
+                if (!Directory.Exists(newsImagesFolder))
+                  Directory.CreateDirectory(newsImagesFolder);
+                if (!Directory.Exists(smallImagesFolder))
+                  Directory.CreateDirectory(smallImagesFolder);
 
-                str2 = str5 + ".jpg";
+                imageFile = imageName + ".jpg";
 
-                CaptureReader.DownloadRemoteImageFile(str1, str5, str7);
+                CaptureReader.DownloadRemoteImageFile(imageUrl, imageName, newsImagesFolder);
                 // The downloaded file is named with a new GUID and saved as JPEG, so the name is
                 // unique per article.
-                using Image image1 = Image.FromFile(str7 + str2);
-                using (Image image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120))
-                  image2.Save(str8 + str2);
+                using Image image1 = Image.FromFile(newsImagesFolder + imageFile);
+                using (Image image2 = CaptureReader.ResizeImage(image1, 150, 120))
+                  image2.Save(smallImagesFolder + imageFile);
                 // Unless OnlyFilter is "false", the images are kept only in the dated folders.
                 // Otherwise they are also copied to the flat newsimages and smallimages folders.
                 if (ConfigurationSettings.AppSettings["OnlyFilter"] == "false")
                 {
-                  str7 = ConfigurationSettings.AppSettings["ImageFolder"] + "newsimages/";
-                  str8 = ConfigurationSettings.AppSettings["ThumbImageFolder"] + "smallimages/";
-                  if (!Directory.Exists(str7))
-                    Directory.CreateDirectory(str7);
-                  if (!Directory.Exists(str8))
-                    Directory.CreateDirectory(str8);
-                  image1.Save(str7 + str2);
-                  using (Image image2 = (Image) CaptureReader.ResizeImage(image1, 150, 120))
-                    image2.Save(str8 + str2);
+                  newsImagesFolder = ConfigurationSettings.AppSettings["ImageFolder"] + "newsimages/";
+                  smallImagesFolder = ConfigurationSettings.AppSettings["ThumbImageFolder"] + "smallimages/";
+                  if (!Directory.Exists(newsImagesFolder))
+                    Directory.CreateDirectory(newsImagesFolder);
+                  if (!Directory.Exists(smallImagesFolder))
+                    Directory.CreateDirectory(smallImagesFolder);
+                  image1.Save(newsImagesFolder + imageFile);
+                  using (Image image2 = CaptureReader.ResizeImage(image1, 150, 120))
+                    image2.Save(smallImagesFolder + imageFile);
                 }
                 current.PublishDate = current.PublishDate.Replace("\n", "");
                 insertedNewsList.Add(new Classes.ReaderSystem.InsertedNews()
@@ -604,7 +595,7 @@ namespace RalriTro
                   Title = current.Title,
                   body = current.Body,
                   imageurl = current.ImageUrl,
-                  image1 = str2,
+                  image1 = imageFile,
                   Link = current.Link,
                   periodical = current.Periodical,
                   ClassID = current.ClassID,
@@ -640,23 +631,22 @@ namespace RalriTro
 
     private bool LinkExist(string Link, int periodical)
     {
-      string empty = string.Empty;
       // Only this periodical has https folded to http before the lookup. Links reaching here have
       // already been folded in GetNews.
       if (periodical == 1121 && Link.Contains("https"))
         Link = Link.Replace("https", "http");
       ArrayList arrayList = new ArrayList();
-      arrayList.Add((object) new SqlParameter()
+      arrayList.Add(new SqlParameter()
       {
         ParameterName = "@Link",
         SqlDbType = SqlDbType.NVarChar,
-        SqlValue = (object) Link
+        SqlValue = Link
       });
-      arrayList.Add((object) new SqlParameter()
+      arrayList.Add(new SqlParameter()
       {
         ParameterName = "@PeriodicalID",
         SqlDbType = SqlDbType.Int,
-        SqlValue = (object) periodical
+        SqlValue = periodical
       });
       using (SqlDataReader sqlDataReader = SystemDAL.DB.Run_ReaderProcedure("GetNewsIDByNewsLink", arrayList, this.FirstServer))
       {
@@ -722,7 +712,7 @@ namespace RalriTro
       Rectangle destRect = new Rectangle(0, 0, width, height);
       Bitmap bitmap = new Bitmap(width, height);
       bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
-      using (Graphics graphics = Graphics.FromImage((Image) bitmap))
+      using (Graphics graphics = Graphics.FromImage(bitmap))
       {
         graphics.CompositingMode = CompositingMode.SourceCopy;
         graphics.CompositingQuality = CompositingQuality.HighQuality;
@@ -744,20 +734,19 @@ namespace RalriTro
     /// </summary>
     public string Post(string url, string data)
     {
-      string str1 = (string) null;
       try
       {
         byte[] bytes = Encoding.UTF8.GetBytes(data);
         HttpWebRequest webRequest = (HttpWebRequest) WebRequest.Create(url);
         webRequest.Method = "POST";
         webRequest.ContentType = "application/x-www-form-urlencoded";
-        webRequest.ContentLength = (long) bytes.Length;
+        webRequest.ContentLength = bytes.Length;
         Stream requestStream = webRequest.GetRequestStream();
         requestStream.Write(bytes, 0, bytes.Length);
         requestStream.Close();
         using WebResponse response = webRequest.GetResponse();
         using StreamReader reader = new StreamReader(response.GetResponseStream());
-        str1 = reader.ReadToEnd();
+        reader.ReadToEnd();
         return "OK = true";
       }
       catch (Exception ex)
