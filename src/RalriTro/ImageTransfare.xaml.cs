@@ -38,36 +38,34 @@ namespace RalriTro
                     List<FilterdImages> theNews = new List<FilterdImages>();
                     SqlDataReader reader;
                     ArrayList parameters;
-                    string str = base.Dispatcher.Invoke(() => this.SourceFolder_txt.Text);
-                    string str2 = base.Dispatcher.Invoke(() => this.DistinationFolder_txt.Text);
+                    string sourceFolder = base.Dispatcher.Invoke(() => this.SourceFolder_txt.Text);
+                    string destinationFolder = base.Dispatcher.Invoke(() => this.DistinationFolder_txt.Text);
                     string year = base.Dispatcher.Invoke(() => this.Year_txt.Text);
-                    string str3 = "";
+                    string dateFolder = "";
                     string path = "";
-                    string str5 = "";
-                    string str6 = "";
-                    DateTime? selectedDate = base.Dispatcher.Invoke(() => this.LastDate_txt.SelectedDate);
-                    DateTime time = selectedDate.Value;
-                    int num = 1;
-                    int num2 = 0;
-                    string requestUri = "GetNewsImageToFilter_Count";
-                    ArrayList list2 = new ArrayList {
+                    string destinationImage = "";
+                    string sourceImage = "";
+                    DateTime lastDate = base.Dispatcher.Invoke(() => this.LastDate_txt.SelectedDate).Value;
+                    int pageNumber = 1;
+                    int pagesCount = 0;
+                    ArrayList countParameters = new ArrayList {
                         new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(year), SqlDbType = SqlDbType.Int },
-                        new SqlParameter { ParameterName = "LastDate", SqlValue = time, SqlDbType = SqlDbType.Date }
+                        new SqlParameter { ParameterName = "LastDate", SqlValue = lastDate, SqlDbType = SqlDbType.Date }
                     };
-                    using (reader = SystemDAL.DB.Run_ReaderProcedure(requestUri, list2, this.FirstServer))
+                    using (reader = SystemDAL.DB.Run_ReaderProcedure("GetNewsImageToFilter_Count", countParameters, this.FirstServer))
                     {
                         while (reader.Read())
                         {
-                            num2 = int.Parse(reader[0].ToString());
+                            pagesCount = int.Parse(reader[0].ToString());
                         }
                     }
-                    while (num2 >= num)
+                    while (pagesCount >= pageNumber)
                     {
                         theNews = new List<FilterdImages>();
                         parameters = new ArrayList {
-                            new SqlParameter { ParameterName = "PageNumber", SqlValue = num, SqlDbType = SqlDbType.Int },
+                            new SqlParameter { ParameterName = "PageNumber", SqlValue = pageNumber, SqlDbType = SqlDbType.Int },
                             new SqlParameter { ParameterName = "Year", SqlValue = int.Parse(year), SqlDbType = SqlDbType.Int },
-                            new SqlParameter { ParameterName = "LastDate", SqlValue = time, SqlDbType = SqlDbType.Date }
+                            new SqlParameter { ParameterName = "LastDate", SqlValue = lastDate, SqlDbType = SqlDbType.Date }
                         };
                         using (reader = SystemDAL.DB.Run_ReaderProcedure("GetNewsImageToFilter", parameters, this.FirstServer))
                             {
@@ -83,8 +81,8 @@ namespace RalriTro
                             }
                         foreach (FilterdImages images in theNews)
                         {
-                            str3 = images.PublishDate.Year.ToString() + "-" + images.PublishDate.Month.ToString("00") + "-" + images.PublishDate.Day.ToString("00");
-                            path = str2 + @"\" + images.PublishDate.Year.ToString() + @"\" + str3;
+                            dateFolder = images.PublishDate.Year.ToString() + "-" + images.PublishDate.Month.ToString("00") + "-" + images.PublishDate.Day.ToString("00");
+                            path = destinationFolder + @"\" + images.PublishDate.Year.ToString() + @"\" + dateFolder;
                             if (!Directory.Exists(path + @"\newsimages"))
                             {
                                 Directory.CreateDirectory(path + @"\newsimages");
@@ -95,13 +93,13 @@ namespace RalriTro
                             }
                             try
                             {
-                                str6 = str + @"\newsimages\" + images.Image;
-                                str5 = path + @"\newsimages\" + images.Image;
-                                if (!File.Exists(str5) && File.Exists(str6))
+                                sourceImage = sourceFolder + @"\newsimages\" + images.Image;
+                                destinationImage = path + @"\newsimages\" + images.Image;
+                                if (!File.Exists(destinationImage) && File.Exists(sourceImage))
                                 {
-                                    File.Copy(str6, str5);
+                                    File.Copy(sourceImage, destinationImage);
                                 }
-                                if (File.Exists(str5))
+                                if (File.Exists(destinationImage))
                                 {
                                     images.Status = true;
                                 }
@@ -117,7 +115,7 @@ namespace RalriTro
                             images.CreatedDate = DateTime.Now;
                         }
                         SystemDAL.DB.Run_ProcedureWithTable<FilterdImages>("InsertImageFilter", "ImageFilter", theNews, this.FirstServer);
-                        num++;
+                        pageNumber++;
                     }
                 }
             }
