@@ -309,8 +309,8 @@ namespace RalriTro.Classes.ReaderSystem
                                             }
                                             catch
                                             {
-                                                var temparary = m.Value.Split('-', '/');
-                                                dtt = Convert.ToDateTime(new DateTime(Convert.ToInt32(temparary[2]), Convert.ToInt32(temparary[1]), Convert.ToInt32(temparary[0])));
+                                                var dateParts = m.Value.Split('-', '/');
+                                                dtt = new DateTime(Convert.ToInt32(dateParts[2]), Convert.ToInt32(dateParts[1]), Convert.ToInt32(dateParts[0]));
                                             }
 
                                             string[] anotherSplit = null;
@@ -335,8 +335,6 @@ namespace RalriTro.Classes.ReaderSystem
 
                                     try
                                     {
-                                        // The agrs value is computed but never read.
-                                        var agrs = DateTime.Now.GetDateTimeFormats();
                                         // Builds dd/MM/yyyy by padding single-digit day and month;
                                         // for example, "3/5/2015 x" gives 3 May 2015.
                                         if (Date.Split(' ').Length == 2)
@@ -395,8 +393,8 @@ namespace RalriTro.Classes.ReaderSystem
 
                                                     // Last resort: read the parts as day, month, year
                                                     // after normalising the digits.
-                                                    dtt = Convert.ToDateTime(new DateTime(Convert.ToInt32(toEnglishNumber(arr_dateTime[2]))
-                                                        , Convert.ToInt32(toEnglishNumber(arr_dateTime[1])), Convert.ToInt32(toEnglishNumber(arr_dateTime[0]))));
+                                                    dtt = new DateTime(Convert.ToInt32(toEnglishNumber(arr_dateTime[2]))
+                                                        , Convert.ToInt32(toEnglishNumber(arr_dateTime[1])), Convert.ToInt32(toEnglishNumber(arr_dateTime[0])));
                                                 }
                                                 catch { }
                                             }
@@ -487,15 +485,11 @@ namespace RalriTro.Classes.ReaderSystem
         }
 
         /// <summary>
-        /// Same mapping as toEnglishNumber but built with a StringBuilder. The decoder and ch are
-        /// not used.
+        /// Same mapping as toEnglishNumber but built with a StringBuilder.
         /// </summary>
         public static string ConvertToWesternArabicNumerals(string input)
         {
-            var horribleEncoding = new UTF8Encoding();
-            var decoder = horribleEncoding.GetDecoder();
             var stringBuilder = new StringBuilder();
-            var ch = new Char[1];
             char[] input2 = input.ToCharArray();
             foreach (Char c in input2)
             {
