@@ -20,7 +20,7 @@ namespace RalriTro
         {
             FacebookClient fb = new FacebookClient();
 
-            object feeds1 = fb.Get("examplepage");
+            object feeds = fb.Get("examplepage");
         }
     }
 }

@@ -38,14 +38,14 @@ namespace RalriTro
                     List<FilterdImages> theNews = new List<FilterdImages>();
                     SqlDataReader reader;
                     ArrayList parameters;
-                    string sourceFolder = base.Dispatcher.Invoke(() => this.SourceFolder_txt.Text);
-                    string destinationFolder = base.Dispatcher.Invoke(() => this.DistinationFolder_txt.Text);
-                    string year = base.Dispatcher.Invoke(() => this.Year_txt.Text);
+                    string sourceFolder = this.Dispatcher.Invoke(() => this.SourceFolder_txt.Text);
+                    string destinationFolder = this.Dispatcher.Invoke(() => this.DistinationFolder_txt.Text);
+                    string year = this.Dispatcher.Invoke(() => this.Year_txt.Text);
                     string dateFolder = "";
                     string path = "";
                     string destinationImage = "";
                     string sourceImage = "";
-                    DateTime lastDate = base.Dispatcher.Invoke(() => this.LastDate_txt.SelectedDate).Value;
+                    DateTime lastDate = this.Dispatcher.Invoke(() => this.LastDate_txt.SelectedDate).Value;
                     int pageNumber = 1;
                     int pagesCount = 0;
                     ArrayList countParameters = new ArrayList {
