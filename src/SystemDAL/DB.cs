@@ -180,7 +180,7 @@ namespace SystemDAL
         /// Sends Data as a single table-valued parameter. The columns come from T's public
         /// properties in descriptor order and must match the table type the procedure declares.
         /// </summary>
-        public static void Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, string Server)
+        public static void Run_ProcedureWithTable<T>(string ProcedureName, string TableParameter, List<T> Data, string Server)
         {
             while (true)
             {
@@ -193,7 +193,7 @@ namespace SystemDAL
                     Command.CommandText = ProcedureName;
                     // 5000 seconds is roughly 83 minutes before a timeout and retry.
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = TableParameter, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     Command.ExecuteNonQuery();
                     Conn.Close();
@@ -213,7 +213,7 @@ namespace SystemDAL
         /// Sends the item table and the TweetsMedia table as two structured parameters and returns
         /// an open reader. The reader uses CloseConnection, so disposing it closes the connection.
         /// </summary>
-        public static SqlDataReader Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, string MediaParameter, List<RalriTro.Classes.TweetsMedia> media, string Server)
+        public static SqlDataReader Run_ProcedureWithTable<T>(string ProcedureName, string TableParameter, List<T> Data, string MediaParameter, List<RalriTro.Classes.TweetsMedia> media, string Server)
         {
             SqlDataReader Reader = null;
             while (true)
@@ -227,7 +227,7 @@ namespace SystemDAL
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = TableParameter, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     P1 = new SqlParameter() { ParameterName = MediaParameter, SqlDbType = SqlDbType.Structured, Value = Media_DTR };
                     Command.Parameters.Add(P1);
@@ -247,7 +247,7 @@ namespace SystemDAL
         /// Same as the single-table overload, plus extra scalar parameters appended after the table
         /// parameter.
         /// </summary>
-        public static void Run_ProcedureWithTable<T>(string ProcedureName, string ParameterName, List<T> Data, ArrayList Parameters, string Server)
+        public static void Run_ProcedureWithTable<T>(string ProcedureName, string TableParameter, List<T> Data, ArrayList Parameters, string Server)
         {
             while (true)
             {
@@ -259,7 +259,7 @@ namespace SystemDAL
                     Command.CommandType = CommandType.StoredProcedure;
                     Command.CommandText = ProcedureName;
                     Command.CommandTimeout = 5000;
-                    SqlParameter P1 = new SqlParameter() { ParameterName = ParameterName, SqlDbType = SqlDbType.Structured, Value = DTR };
+                    SqlParameter P1 = new SqlParameter() { ParameterName = TableParameter, SqlDbType = SqlDbType.Structured, Value = DTR };
                     Command.Parameters.Add(P1);
                     foreach (SqlParameter param in Parameters)
                     {
